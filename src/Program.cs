@@ -77,7 +77,7 @@ namespace RapidDevelop
                 }
                 else if (args[0] == "help_online")
                 {
-                    System.Diagnostics.Process.Start(Resources.help_online);
+                    System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(Resources.help_online) { UseShellExecute = true });
                 }
                 else if (args[0] == "help")
                 {
